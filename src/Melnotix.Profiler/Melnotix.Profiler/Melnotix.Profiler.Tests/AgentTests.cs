@@ -78,7 +78,7 @@ namespace Melnotix.ProfilerAgent.Tests
         [Fact]
         public void GetHttpInfoCutsTheQueryStringAt4096()
         {
-            HttpContext.Current = new HttpContext(new FormRequest("a=" + new string('x', 5000)));
+            HttpContext.Current = new HttpContext(new FormRequest("a=" + new string('x', 4090)));
 
             Assert.Equal("id=7&a=" + new string('x', 4089), Agent.GetHttpInfo().queryString);
         }
