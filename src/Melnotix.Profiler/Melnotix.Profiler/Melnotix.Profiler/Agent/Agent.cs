@@ -72,23 +72,23 @@ namespace Melnotix.ProfilerAgent
             return httpInfo;
         }
 
-        public static void Log1(string method, object b1)
+        public static void Log1(string method, object p1)
         {
-            if (b1 != null)
+            if (p1 != null)
             {
                 HttpInfo httpInfo = Agent.GetHttpInfo();
 
-                Agent.CallProfiler1(ref httpInfo, method, b1.ToString());
+                Agent.CallProfiler1(ref httpInfo, method, p1.ToString());
             }
         }
 
-        public static void Log2(string method, object b1, object b2)
+        public static void Log2(string method, object p1, object p2)
         {
-            if (b1 != null && b2 != null)
+            if (p1 != null && p2 != null)
             {
                 HttpInfo httpInfo = Agent.GetHttpInfo();
 
-                Agent.CallProfiler2(ref httpInfo, method, b1.ToString(), b2.ToString());
+                Agent.CallProfiler2(ref httpInfo, method, p1.ToString(), p2.ToString());
             }
         }
 
